@@ -27,8 +27,8 @@ public class Scene
 	static Scene current;
 	public readonly GameManager game;
 	public readonly Navigation nav;
-	public readonly MonoBehaviour[] behaviours;
-	public readonly Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
+	readonly MonoBehaviour[] behaviours;
+	readonly Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
 	public bool quit;
 
 	static Scene() { Application.quitting += () => current.Quit(); }

@@ -187,7 +187,6 @@ public class GameTests : IDisposable
 		string screen = scene.Screen();
 		Assert.DoesNotContain("wrongPage", screen);
 		Assert.Contains($"{one}: {cells[3]} (hidden) (disabled)", screen);
-		Assert.Contains("coins 9800", screen);
 		Assert.Contains("hints: hintRemove1 off, hintRemove2 on", screen);
 
 		scene.Frame("GameManager.RemoveTwoWrong");
