@@ -24,6 +24,9 @@ public class AdToAppAdvertisments : MonoBehaviour {
     }
 
 		private void initFB() {
+			if (interstitialAd != null) {
+					interstitialAd.Dispose();
+			}
 			interstitialAd = new InterstitialAd("YOUR_AUDIENCE_NETWORK_PLACEMENT_ID");
 			interstitialAd.Register(this.gameObject);
 

@@ -107,6 +107,7 @@ public class GameManager : MonoBehaviour {
 				InitList();
 				SaveList();
 				SaveProgress();
+				ES2.Save<bool>(true, filename+"?tag=bugfix15_09_2016_17_00");
 
 			}
 			else {
@@ -199,7 +200,7 @@ public class GameManager : MonoBehaviour {
 	void RandomizeArray(ref string[] arr){
 			// Random.Range with ints excludes the maximum, so j is always a valid index.
 			for (int i = arr.Length -1; i >= 0; i--){
-					int j = Random.Range(0, arr.Length); //случайный индекс
+					int j = Random.Range(0, i + 1); //случайный индекс
 					string tmp = arr[i];
 					arr[i] = arr[j];
 					arr[j] = tmp;
@@ -545,6 +546,8 @@ public class GameManager : MonoBehaviour {
 			}
 			ES2.Delete(filename);
       ES2.DeleteDefaultFolder();
+			coins = 10000;
+			points = 0;
 	}
 
 }

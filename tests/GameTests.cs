@@ -77,7 +77,7 @@ public class GameTests : IDisposable
 	}
 
 	[Fact]
-	public void ContinueRestoresProgressRebuildsAnUntaggedListOnceAndOpensAFinishedGame()
+	public void ContinueKeepsTheListAndProgressRebuildsAnUntaggedListOnceAndOpensAFinishedGame()
 	{
 		Scene scene = Launch();
 		Answer(scene, true);
@@ -86,6 +86,9 @@ public class GameTests : IDisposable
 		GameManager.coins = 0;
 		GameManager.points = 0;
 		Assert.Contains("level 2 из 20 | coins 10050 | points 40", Launch().Screen());
+		Assert.Equal(first, SavedList());
+		ES2.Delete("save.dat?tag=bugfix15_09_2016_17_00");
+		Launch();
 		string[] rebuilt = SavedList();
 		Assert.NotEqual(first, rebuilt);
 		Launch();
