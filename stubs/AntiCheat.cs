@@ -52,8 +52,6 @@ namespace CodeStage.AntiCheat.Detectors
 
 	public static class InjectionDetector
 	{
-		static Action onDetection;
-
-		public static void StartDetection(Action callback) { onDetection = callback; }
+		public static void StartDetection(Action callback) { }
 	}
 }
