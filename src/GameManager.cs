@@ -227,9 +227,7 @@ public class GameManager : MonoBehaviour {
     // The notification reveals the correct answer. A correct answer cancels it.
     SA_Singleton<UM_NotificationController>.Instance.ScheduleLocalNotification(cells[1], "Правильный ответ: " + cells[2], pushDelayTime);
 
-    string[] currents = {cells[2], cells[3], cells[4], cells[5]};
-
-    currentAnswers = currents;
+    currentAnswers = new string[]{cells[2], cells[3], cells[4], cells[5]};
 
     RandomizeArray(ref currentAnswers);
 
